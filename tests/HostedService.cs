@@ -1,0 +1,38 @@
+using System;
+using System.ServiceModel;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GalnoRel.Tests
+{
+    // Service1 started and stopped as the service host does it, and a caller of its endpoint.
+    public class HostedService : Service1
+    {
+        public const string Address = "http://localhost:62066/myHost";
+
+        public HostedService()
+        {
+            OnStart(new string[0]);
+        }
+
+        public void StopHost()
+        {
+            OnStop();
+        }
+
+        public static IHost Caller()
+        {
+            return new ChannelFactory<IHost>(new BasicHttpBinding(), new EndpointAddress(Address)).CreateChannel();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                OnStop();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}
