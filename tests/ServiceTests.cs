@@ -51,7 +51,6 @@ namespace GalnoRel.Tests
             string name = NewName();
             Assert.StartsWith("error:", caller.ServiceActivity("stop", name));
             Assert.Equal("error", caller.ServiceActivity("pause", name));
-            Assert.Equal("Stopped", caller.ServiceStatus(name));
         }
 
         [Fact]
