@@ -62,9 +62,14 @@ namespace GalnoRel.Tests
             Assert.Equal("Running", caller.ServiceStatus(name));
         }
 
+        private static string ProgramPath(string name)
+        {
+            return Path.Combine(Path.GetTempPath(), name);
+        }
+
         private static Process[] StartProcesses(string name, int count)
         {
-            string program = Path.Combine(Path.GetTempPath(), name);
+            string program = ProgramPath(name);
             File.Copy("/bin/sleep", program);
             return Enumerable.Range(0, count).Select(i => Process.Start(program, "60")).ToArray();
         }
@@ -75,7 +80,7 @@ namespace GalnoRel.Tests
             {
                 process.Kill();
             }
-            File.Delete(Path.Combine(Path.GetTempPath(), name));
+            File.Delete(ProgramPath(name));
         }
 
         [Fact]
