@@ -1,14 +1,25 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Security.Principal;
+using System.ServiceModel;
 using System.ServiceProcess;
 
 namespace GalnoRel
 {
     public class GalnoRel : IHost
     {
+        private static void DemandAdministrator()
+        {
+            if (!new WindowsPrincipal(ServiceSecurityContext.Current.WindowsIdentity).IsInRole(WindowsBuiltInRole.Administrator))
+            {
+                throw new FaultException("Access is denied.");
+            }
+        }
+
         public string ServiceActivity(string status, string serviceName)
         {
+            DemandAdministrator();
             Helper.LogTrace("servcice activity:" + status);
             string error = "error";
             if (status == "stop")
@@ -25,6 +36,10 @@ namespace GalnoRel
                     error = "error:" + ex.Message;
                     Helper.LogTrace("servcice activity:" + ex.Message);
                 }
+                finally
+                {
+                    svc.Dispose();
+                }
             }
             else if (status == "start")
             {
@@ -40,6 +55,10 @@ namespace GalnoRel
                     error = "error:" + ex.Message;
                     Helper.LogTrace("servcice activity:" + ex.Message);
                 }
+                finally
+                {
+                    svc.Dispose();
+                }
             }
 
             return error;
@@ -48,27 +67,30 @@ namespace GalnoRel
         
         public string ServiceStatus(string serviceName)
         {
-            ServiceController svc = new ServiceController(serviceName);
-
-            switch (svc.Status)
+            DemandAdministrator();
+            using (ServiceController svc = new ServiceController(serviceName))
             {
-                case ServiceControllerStatus.Running :
-                    return "Running";
-                case ServiceControllerStatus.Stopped:
-                    return "Stopped";
-                case ServiceControllerStatus.Paused:
-                    return "Paused";
-                case ServiceControllerStatus.StopPending:
-                    return "Stopping";
-                case ServiceControllerStatus.StartPending :
-                    return "Starting";
-                default:
-                    return "StatusChanging";
-            } 
+                switch (svc.Status)
+                {
+                    case ServiceControllerStatus.Running :
+                        return "Running";
+                    case ServiceControllerStatus.Stopped:
+                        return "Stopped";
+                    case ServiceControllerStatus.Paused:
+                        return "Paused";
+                    case ServiceControllerStatus.StopPending:
+                        return "Stopping";
+                    case ServiceControllerStatus.StartPending :
+                        return "Starting";
+                    default:
+                        return "StatusChanging";
+                } 
+            }
         }
 
         public int KillAllProcess(string ProcessName, int processId=-1)
         {
+            DemandAdministrator();
             int count = 0;
             try
             {
@@ -86,6 +108,10 @@ namespace GalnoRel
                             }
                         }
                         catch { }
+                        finally
+                        {
+                            processArr[i].Dispose();
+                        }
                     }
                 }
             }
@@ -99,6 +125,7 @@ namespace GalnoRel
 
         public int GetProcessCount(string ProcessName)
         {
+            DemandAdministrator();
             int count = 0;
             try
             {
@@ -106,6 +133,10 @@ namespace GalnoRel
                 if (processArr != null)
                 {
                     count = processArr.Count();
+                    foreach (Process process in processArr)
+                    {
+                        process.Dispose();
+                    }
                 }
             }
             catch (Exception ex)

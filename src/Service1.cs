@@ -21,6 +21,10 @@ namespace GalnoRel
 
             host = new ServiceHost(typeof(GalnoRel), httpUrl);
 
+            BasicHttpBinding binding = new BasicHttpBinding(BasicHttpSecurityMode.TransportCredentialOnly);
+            binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Windows;
+            host.AddServiceEndpoint(typeof(IHost), binding, "");
+
             ServiceMetadataBehavior smb = new ServiceMetadataBehavior();
 
             //Enable metadata exchange

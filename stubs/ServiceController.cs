@@ -8,7 +8,7 @@ using System.ServiceProcess;
 
 namespace GalnoRel
 {
-    public class ServiceController
+    public class ServiceController : IDisposable
     {
         private static readonly Dictionary<string, ServiceControllerStatus> services =
             new Dictionary<string, ServiceControllerStatus>(StringComparer.OrdinalIgnoreCase);
@@ -48,6 +48,10 @@ namespace GalnoRel
             {
                 throw new System.ServiceProcess.TimeoutException("Service " + serviceName + " did not reach the status " + desiredStatus + ".");
             }
+        }
+
+        public void Dispose()
+        {
         }
 
         private void Change(ServiceControllerStatus from, ServiceControllerStatus to, string refusal)

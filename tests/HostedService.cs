@@ -23,7 +23,9 @@ namespace GalnoRel.Tests
 
         public static IHost Caller()
         {
-            return new ChannelFactory<IHost>(new BasicHttpBinding(), new EndpointAddress(Address)).CreateChannel();
+            BasicHttpBinding binding = new BasicHttpBinding(BasicHttpSecurityMode.TransportCredentialOnly);
+            binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Windows;
+            return new ChannelFactory<IHost>(binding, new EndpointAddress(Address)).CreateChannel();
         }
 
         protected override void Dispose(bool disposing)

@@ -62,6 +62,24 @@ namespace GalnoRel.Tests
             Assert.Equal("Running", caller.ServiceStatus(name));
         }
 
+        [Fact]
+        public void ACallerWhoIsNoAdministratorIsRefused()
+        {
+            string name = NewName();
+            caller.ServiceActivity("start", name);
+            ProcessStartInfo start = new ProcessStartInfo("setpriv", "--reuid=65534 --regid=65534 --clear-groups curl -s -m 10 -H \"Content-Type: text/xml; charset=utf-8\" -H SOAPAction:http://tempuri.org/IHost/ServiceActivity -d @- " + HostedService.Address);
+            start.UseShellExecute = false;
+            start.RedirectStandardInput = true;
+            start.RedirectStandardOutput = true;
+            using (Process curl = Process.Start(start))
+            {
+                curl.StandardInput.Write("<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><ServiceActivity xmlns=\"http://tempuri.org/\"><status>stop</status><serviceName>" + name + "</serviceName></ServiceActivity></s:Body></s:Envelope>");
+                curl.StandardInput.Close();
+                Assert.Contains("Fault", curl.StandardOutput.ReadToEnd());
+            }
+            Assert.Equal("Running", caller.ServiceStatus(name));
+        }
+
         private static string ProgramPath(string name)
         {
             return Path.Combine(Path.GetTempPath(), name);
