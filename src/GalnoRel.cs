@@ -21,7 +21,7 @@ namespace GalnoRel
         {
             DemandAdministrator();
             Helper.LogTrace("servcice activity:" + status);
-            string error = "error";
+            string result = "error";
             if (status == "stop")
             {
                 ServiceController svc = new ServiceController(serviceName);
@@ -29,11 +29,11 @@ namespace GalnoRel
                 {
                     svc.Stop();
                     svc.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMinutes(1));
-                    error = "stopped";
+                    result = "stopped";
                 }
                 catch (Exception ex)
                 {
-                    error = "error:" + ex.Message;
+                    result = "error:" + ex.Message;
                     Helper.LogTrace("servcice activity:" + ex.Message);
                 }
                 finally
@@ -48,11 +48,11 @@ namespace GalnoRel
                 {
                     svc.Start();
                     svc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMinutes(1));
-                    error = "started";
+                    result = "started";
                 }
                 catch (Exception ex)
                 {
-                    error = "error:" + ex.Message;
+                    result = "error:" + ex.Message;
                     Helper.LogTrace("servcice activity:" + ex.Message);
                 }
                 finally
@@ -61,7 +61,7 @@ namespace GalnoRel
                 }
             }
 
-            return error;
+            return result;
             
         }
         

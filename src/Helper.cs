@@ -17,7 +17,7 @@ namespace GalnoRel
                 {
                     DirPath = @"C:\Program Files (x86)\Garledor LLC\GarledorClientService\Logs";
                 }
-                createLogAndErrorFile(DirPath);
+                createLogDirectory(DirPath);
                 LogFileName = DirPath + @"\OBMENOClientLog.txt";
                 if (!File.Exists(LogFileName))
                 {
@@ -31,7 +31,7 @@ namespace GalnoRel
             }
         }
 
-        private static void createLogAndErrorFile(string dirPath)
+        private static void createLogDirectory(string dirPath)
         {
             if (!Directory.Exists(dirPath))
             {
