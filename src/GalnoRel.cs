@@ -117,7 +117,6 @@ namespace GalnoRel
             }
             catch (Exception ex)
             {
-                string error = "error:" + ex.Message;
                 Helper.LogTrace("servcice activity:" + ex.Message);
             }
             return count;
@@ -141,7 +140,6 @@ namespace GalnoRel
             }
             catch (Exception ex)
             {
-                string error = "error:" + ex.Message;
                 Helper.LogTrace("servcice activity:" + ex.Message);
             }
             return count;

@@ -45,20 +45,18 @@ namespace GalnoRel
 
                 if (allowLogging == true)
                 {
-                    StreamWriter sw = null;
-
                     LimitLogSize();
 
-                    sw = new StreamWriter(LogFileName, true);
+                    StreamWriter sw = new StreamWriter(LogFileName, true);
                     sw.Write(DateTime.Now.ToString() + " ");
                     sw.Write(LogMessage.Replace("\r\n", ""));
-                    sw.Write(System.Environment.NewLine);
+                    sw.Write(Environment.NewLine);
                     sw.Flush();
                     sw.Close();
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 //do nothing
             }

@@ -45,12 +45,12 @@ namespace GalnoRel
                 svc.Start();
                 svc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMinutes(1));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 //do nothing
             }
             try {
-            System.Diagnostics.Process.Start(@"C:\Program Files (x86)\Garledor LLC\GarledorClientService\GarledorClient.exe","");
+            Process.Start(@"C:\Program Files (x86)\Garledor LLC\GarledorClientService\GarledorClient.exe","");
             }
             catch { }
         }
